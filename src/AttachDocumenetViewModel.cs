@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Tallenex.Bimaxon.Mui;
+using Localization = Tallenex.Pelvodor.Mui.Localization;
 using Tallenex.InfiniBim.SyncApi;
 using Tallenex.InfiniBim.SyncApi.DTO.Imports;
 using Tallenex.InfiniSync.Core.Interfaces;

@@ -11,7 +11,7 @@ using Tallenex.InfiniSync.Core.Interfaces;
 using Tallenex.InfiniSync.Core.Models;
 using Tallenex.InfiniSync.Core.Utils;
 using Microsoft.Win32;
-using Tallenex.Pelvodor.Mui;
+using Localization = Tallenex.Pelvodor.Mui.Localization;
 using System.Windows;
 
 namespace Tallenex.InfiniSync.Core

@@ -10,8 +10,8 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows;
 using System.Windows.Input;
-using Tallenex.Bimaxon.Mui;
-using Tallenex.InfiniBim.Api.ClassifierAPI.ClassifierClasses;
+using Localization = Tallenex.Pelvodor.Mui.Localization;
+using Tallenex.InfiniBim.ClassifierAPI;
 using Tallenex.InfiniBim.SyncApi;
 using Tallenex.InfiniBim.SyncApi.DTO.Imports;
 using Tallenex.InfiniSync.Core.Interfaces;
@@ -20,7 +20,7 @@ using Tallenex.InfiniSync.Core.Utils;
 using Tallenex.InfiniSync.Core.ViewModels;
 using Tallenex.InfiniSync.Core.Views;
 using Tallenex.AppInfo;
-using Tallenex.InfiniBim.Api.ClassifierAPI.ClassBrowser;
+using Tallenex.InfiniBim.ClassifierAPI.DTO;
 
 namespace Tallenex.InfiniSync.Core
 {
@@ -313,6 +313,10 @@ namespace Tallenex.InfiniSync.Core
                     state.SyncApi,
                     mapper,
                     state.MapBehaviour);
+                mapperViewModel.Close = new GenericCommand(pp =>
+                {
+                    classMappingView.Close();
+                }, "Close Mapping window");
 
                 classMappingView.SizeToContent = SizeToContent.Width;
                 classMappingView.DataContext = mapperViewModel;
@@ -445,6 +449,30 @@ namespace Tallenex.InfiniSync.Core
 
         private void AddElementsToCategory(string[] elements, ClassModel category)
         {
+            ImportInBatches(elements, category, QueryFactory.ClassifyElements,
+                Localization.GetString("messageElementsAdditionToForBatchFailed", "Add Elements {0} to [{1}] for batch {2} failed."));
+             // Adds only elements not already present, so repeated adds do not duplicate local
+             // entries.
+             elements.Where(x => !category.ElementGuids.Contains(x)).ToList().ForEach(x => category.ElementGuids.Add(x));
+
+            category.OnPropertyChanged(nameof(ClassModel.ElementCount));
+        }
+
+        /// <summary>
+        /// The mirror of AddElementsToCategory: the elements are taken out of the class on the
+        /// server, then out of its ElementGuids.
+        /// </summary>
+        private void RemoveElementsFromCategroy(string[] elements, ClassModel category)
+        {
+            ImportInBatches(elements, category, QueryFactory.DeclassifyElements,
+                Localization.GetString("messageElementsRemovalFromForBatchFailed", "Remove Elements {0} from [{1}] for batch {2} failed."));
+            elements.ToList().ForEach(x => category.ElementGuids.Remove(x));
+
+            category.OnPropertyChanged(nameof(ClassModel.ElementCount));
+        }
+
+        private void ImportInBatches(string[] elements, ClassModel category, Func<string, string, string, string[], ImportDto> command, string failedMessage)
+        {
             // Elements are sent in batches of 500; for 1,200 elements, batches 0, 1 and 2 carry
             // 500, 500 and 200.
             int batchSize = 500;
@@ -456,7 +484,7 @@ namespace Tallenex.InfiniSync.Core
                 try
                 {
                     var batch = elements.Skip(currentCount * batchSize).Take(batchSize).ToArray();
-                    var importDto = QueryFactory.ClassifyElements(
+                    var importDto = command(
                         state.Project.Id,
                         category.TableId,
                         category.Dto.Code,
@@ -469,19 +497,14 @@ namespace Tallenex.InfiniSync.Core
                 {
                     // The message quotes the batch size, not the size of the failing batch, so the
                     // last batch may be reported larger than it was.
-                    errors.Add(new Exception(string.Format(Localization.GetString("messageElementsAdditionToForBatchFailed", "Add Elements {0} to [{1}] for batch {2} failed."), batchSize, category.Dto.Code, currentCount), ex));
+                    errors.Add(new Exception(string.Format(failedMessage, batchSize, category.Dto.Code, currentCount), ex));
                 }
                 currentCount++;
             }
 
-             // If any batch failed, no elements are added locally, even those from batches that
-             // succeeded.
+             // If any batch failed, the caller changes no elements locally, even those from
+             // batches that succeeded.
              if(errors.Any()) throw new AggregateException(errors);
-             // Adds only elements not already present, so repeated adds do not duplicate local
-             // entries.
-             elements.Where(x => !category.ElementGuids.Contains(x)).ToList().ForEach(x => category.ElementGuids.Add(x));
-
-            category.OnPropertyChanged(nameof(ClassModel.ElementCount));
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Ac.InfiniBim.SyncApi.DTO.Imports;
+using Tallenex.InfiniBim.SyncApi.DTO.Imports;
 using Tallenex.InfiniSync.Core.Utils;
 
 namespace Tallenex.InfiniSync.Core.Models

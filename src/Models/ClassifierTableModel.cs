@@ -1,4 +1,4 @@
-using Ac.InfiniBim.SyncApi.DTO.Imports;
+using Tallenex.InfiniBim.SyncApi.DTO.Imports;
 using Tallenex.InfiniSync.Core.Utils;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,6 +1,6 @@
 using System.Windows.Input;
-using Ac.InfiniBim.SyncApi;
-using Ac.InfiniBim.SyncApi.DTO.Imports;
+using Tallenex.InfiniBim.SyncApi;
+using Tallenex.InfiniBim.SyncApi.DTO.Imports;
 using Tallenex.InfiniSync.Core.Utils;
 
 namespace Tallenex.InfiniSync.Core.Models

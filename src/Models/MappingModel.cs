@@ -1,7 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Linq;
-using Ac.InfiniBim.SyncApi.DTO.Imports;
-using Ac.InfiniBim.SyncApi.DTO.Mappings;
+using Tallenex.InfiniBim.SyncApi.DTO.Imports;
+using Tallenex.InfiniBim.SyncApi.DTO.Mappings;
 using Tallenex.InfiniSync.Core.Interfaces;
 using Tallenex.InfiniSync.Core.Utils;
 

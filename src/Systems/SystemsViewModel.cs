@@ -7,7 +7,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Tallenex.Bimaxon.Mui;
+using Localization = Tallenex.Pelvodor.Mui.Localization;
 using Tallenex.InfiniBim.SyncApi.DTO.Imports;
 using Tallenex.InfiniSync.Core.Interfaces;
 using Tallenex.InfiniSync.Core.Models;
@@ -55,13 +55,13 @@ namespace Tallenex.InfiniSync.Core.Systems
     }
 
     public SyncState state { get; private set; }
-    private SystemElementModel _selectedElement;
+    private SysElementModel _selectedElement;
     private ISimpleSelector _selector;
     private IElementZoomer _zoom;
     private ObservableCollection<SysElementModel> _systemModels;
     private SystemTypeDto _selectedSystemType;
 
-    public SystemElementModel SelectedElement
+    public SysElementModel SelectedElement
     {
       get { return _selectedElement; }
       set
@@ -277,7 +277,7 @@ namespace Tallenex.InfiniSync.Core.Systems
                 var re= state.SyncApi.Query(QueryFactory.GetElementsById(state.Project.Id, new[] {scSys.System.Id},new []{"ICI_Class_Code", "IDP_Product_ID", "IDN_Product_Name"})).Elements.FirstOrDefault();
                 if (re == null)
                   throw new ObjectNotFoundException("Element Query failed");
-                var nm=new SysElementModel(null)
+                var nm=new SysElementModel(selectedParent)
                   {
                     Id = scSys.System.Id,
                     ProductID = re["IDP_Product_ID"].Value,

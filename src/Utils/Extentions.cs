@@ -27,7 +27,7 @@ namespace Tallenex.InfiniSync.Core.Utils
         /// Builds a class tree from a flat list, starting with the children of parentId; length is
         /// the depth given to each ClassModel. An empty array gives an empty collection.
         /// </summary>
-        public static ObservableCollection<ClassModel> NestFlatClasses(string tableId, FlatClassDto[] classes, int length = 1, string parentId = "0")
+        public static ObservableCollection<ClassModel> NestFlatClasses(this string tableId, FlatClassDto[] classes, int length = 1, string parentId = "0")
         {
             if (!classes.Any())
                 return new ObservableCollection<ClassModel>();

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows;
-using Tallenex.Pelvodor.Mui;
+using Localization = Tallenex.Pelvodor.Mui.Localization;
 using Tallenex.InfiniBim.SyncApi;
 using Tallenex.InfiniBim.SyncApi.DTO.Mappings;
 using Tallenex.InfiniSync.Core.Interfaces;
@@ -48,9 +48,9 @@ namespace Tallenex.InfiniSync.Core.Utils
             if (sysTable == null)
                 return new ParameterMappingDto[0];
 
-            // The lookup compares ClassName to the classCode argument.
+            // Classes are matched by code, as UpdateClassMapping stores them.
             var catMap =
-                sysTable.ClassMappings.FirstOrDefault(x => x.ClassName == classCode);
+                sysTable.ClassMappings.FirstOrDefault(x => x.ClassCode == classCode);
 
             if (catMap == null)
                 return new ParameterMappingDto[0];
