@@ -1,0 +1,119 @@
+using System.Linq;
+using Tallenex.InfiniBim.SyncApi.DTO.Imports;
+using Tallenex.InfiniSync.Core.Models;
+using Tallenex.InfiniSync.Core.Systems;
+using Tallenex.InfiniSync.Core.Utils;
+using Xunit;
+
+namespace Tallenex.InfiniSync.Core.Tests
+{
+    public class LoginAndSystemsTests
+    {
+        [Fact]
+        public void ChoosingAServerListsItsModels()
+        {
+            var login = TestServer.Login(new { Models = new[] { new { Id = "a", Name = "Site A" }, new { Id = "b", Name = "Site B" } } });
+
+            Assert.Equal(new[] { "Site A", "Site B" }, login.Models.Select(x => x.Name));
+        }
+
+        [Fact]
+        public void ChoosingASystemTypeLoadsItsSystemsAsATreeOrderedByProductId()
+        {
+            var api = TestServer.Api(new
+            {
+                Elements = new[]
+                {
+                    TestServer.Element("a", "S10", "Extract"), TestServer.Element("b", "S2", "Supply"),
+                    TestServer.Element("c", "S2-10", "Branch 10"), TestServer.Element("d", "S2-9", "Branch 9")
+                },
+                Systems = new[] { "a", "b", "c", "d" },
+                Relations = new[]
+                {
+                    new { SystemType = "t", ParentId = "b", ChildId = "c" },
+                    new { SystemType = "t", ParentId = "b", ChildId = "d" }
+                }
+            });
+            var state = new SyncState { SyncApi = api, Project = new ModelDto { Id = "p" } };
+            var systems = new SystemsViewModel(state, null, null);
+
+            systems.SelectedSystemType = new SystemTypeDto { Id = "t" };
+
+            Assert.Equal(new[] { "S2", "S10" }, systems.SystemModels.Select(x => x.ProductID));
+            var supply = systems.SystemModels[0];
+            Assert.Equal(new[] { "S2-9", "S2-10" }, supply.SubElements.Select(x => x.ProductID));
+            Assert.Same(supply, supply.SubElements[0].Parent);
+        }
+
+        [Theory]
+        [InlineData("S02", "S10")]
+        [InlineData("A10", "B2")]
+        [InlineData("S1", "S1a")]
+        [InlineData(null, "S1")]
+        public void ProductIdsCompareRunByRun(string lower, string higher)
+        {
+            var comparer = new AlphanumComparatorFast();
+
+            Assert.True(comparer.Compare(lower, higher) < 0);
+            Assert.True(comparer.Compare(higher, lower) > 0);
+        }
+
+        [Fact]
+        public void ASystemCountsAndListsItsWholeTreeChildrenFirst()
+        {
+            var root = new SysElementModel { Id = "r" };
+            var child = new SysElementModel(root) { Id = "c" };
+            root.SubElements.Add(child);
+            root.SubElements.Add(new SysElementModel(root) { Id = "d" });
+            var announced = new System.Collections.Generic.List<string>();
+            root.PropertyChanged += (sender, args) => announced.Add(args.PropertyName);
+
+            child.SubElements.Add(new SysElementModel(child) { Id = "g" });
+
+            Assert.Equal(new[] { "g", "c", "d", "r" }, root.AllElements);
+            Assert.Equal(4, root.RecursiveElementCount);
+            Assert.Equal(2, root.ElementCount);
+            Assert.Contains(nameof(SysElementModel.RecursiveElementCount), announced);
+        }
+
+        [Fact]
+        public void ANewSystemsDialogListsTheClassesOfTheChosenTable()
+        {
+            var parent = new SysElementModel { Id = "p" };
+            var table = new ClassifierTableModel
+            {
+                ID = "t",
+                Classes = "t".NestFlatClasses(new[]
+                {
+                    new FlatClassDto { Id = "1", ParentId = "0", Code = "Ss_65" },
+                    new FlatClassDto { Id = "2", ParentId = "1", Code = "Ss_65_40" },
+                    new FlatClassDto { Id = "3", ParentId = "0", Code = "Ss_25" }
+                })
+            };
+            var dialog = new MetaSystemViewModel(new[] { new ClassifierTableModel(), table }, parent);
+
+            dialog.SelectedTable = table;
+
+            Assert.Equal(new[] { "Ss_65_40", "Ss_25" }, dialog.Classes.Select(x => x.Dto.Code));
+            Assert.Same(parent, dialog.SysElement.Parent);
+        }
+
+        [Fact]
+        public void TheAttachmentDialogOffersOnlyTheProjectsAttachmentDefinitions()
+        {
+            var api = TestServer.Api(new
+            {
+                Definitions = new[]
+                {
+                    new { Key = "IDA_Datasheet", Name = "Datasheet", Code = "IDA", DataType = "attachment" },
+                    new { Key = "IDN_Product_Name", Name = "Product Name", Code = "IDN", DataType = "text" }
+                }
+            });
+
+            var dialog = new AttachDocumenetViewModel(api, "p", null);
+
+            var offered = Assert.Single(dialog.AttachmentParams);
+            Assert.Equal(("IDA_Datasheet", "Datasheet", "IDA"), (offered.Key, offered.Name, offered.Code));
+        }
+    }
+}
