@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using Tallenex.InfiniBim.SyncApi;
 using Tallenex.InfiniBim.SyncApi.DTO.Imports;
 using Tallenex.InfiniSync.Core.Models;
 using Tallenex.InfiniSync.Core.Systems;
@@ -99,7 +101,7 @@ namespace Tallenex.InfiniSync.Core.Tests
         }
 
         [Fact]
-        public void TheAttachmentDialogOffersOnlyTheProjectsAttachmentDefinitions()
+        public void TheAttachmentDialogOffersTheAttachmentDefinitionsAndTheUploadSetsTheFilesUrl()
         {
             var api = TestServer.Api(new
             {
@@ -107,13 +109,30 @@ namespace Tallenex.InfiniSync.Core.Tests
                 {
                     new { Key = "IDA_Datasheet", Name = "Datasheet", Code = "IDA", DataType = "attachment" },
                     new { Key = "IDN_Product_Name", Name = "Product Name", Code = "IDN", DataType = "text" }
-                }
+                },
+                Elements = new[] { TestServer.Element("a", "S1", "Pump") }
             });
 
             var dialog = new AttachDocumenetViewModel(api, "p", null);
 
             var offered = Assert.Single(dialog.AttachmentParams);
             Assert.Equal(("IDA_Datasheet", "Datasheet", "IDA"), (offered.Key, offered.Name, offered.Code));
+
+            // Upload shows a message box, which needs WPF: its import is sent here as it builds it.
+            var url = api.UploadFile(Path.GetTempFileName()).url;
+            api.Import(new ImportDto
+            {
+                Project = "p",
+                Elements = new[] { "a", "b" }.Select(x => new SyncElementDto
+                {
+                    UniqueId = x,
+                    Params = new[] { new ParamDto { Name = offered.Name, Key = offered.Key, FullCode = offered.Code, Value = url } }
+                }).ToArray()
+            });
+
+            var elements = api.Query(QueryFactory.GetElementsById("p", new[] { "a", "b" }, new[] { "IDA_Datasheet", "IDN_Product_Name" })).Elements;
+            Assert.Equal(new[] { url, url }, elements.Select(x => x["IDA_Datasheet"].Value));
+            Assert.Equal("Pump", elements[0]["IDN_Product_Name"].Value);
         }
     }
 }

@@ -95,8 +95,11 @@ namespace Tallenex.InfiniBim.SyncApi
         {
             var project = data.Projects[import.Project];
             var reply = new ImportDto { ImportType = import.ImportType, Project = import.Project };
+            // An import that names no type carries elements and their params, as the attachment
+            // upload sends them: it is taken as an element import.
             switch (import.ImportType)
             {
+                case null:
                 case "elements":
                     reply.Elements = import.Elements.Select(x => project.SetParams(x.UniqueId, x.Params)).ToArray();
                     break;
