@@ -88,6 +88,13 @@ namespace Tallenex.InfiniSync.Core
 
             Upload = new GenericCommand(o =>
             {
+                // Nothing is uploaded until a parameter is chosen to hold the file's address.
+                if (SelectedParam == null)
+                {
+                    MessageBox.Show(Localization.GetString("messageSelectAttachmentParameter", "Select the parameter to attach the file to."), Localization.GetString("labelAttachFiles", "Attach files"), MessageBoxButton.OK);
+                    return;
+                }
+
                 // Blocks the UI thread until the selection task completes.
                 var selected = selector.GetSelectedAsync().Result;
                 // URL must still be a local path here; after a successful upload it holds the
@@ -106,8 +113,6 @@ namespace Tallenex.InfiniSync.Core
                             UniqueId = x,
                             Params =  new []{new ParamDto
                             {
-                                // SelectedParam must be set before uploading; with no parameter
-                                // chosen this throws inside the element projection.
                                 Name = SelectedParam.Name,
                                 Key = _selectedParam.Key,
                                 FullCode = _selectedParam.Code,

@@ -288,6 +288,10 @@ namespace Tallenex.InfiniSync.Core
 
         private ClassMappingDto getCurrentMap(IMappingBehaviour mapBehaviour, ClassModel model)
         {
+            // With no mapping loaded yet there is no stored mapping for the class either.
+            if (mapBehaviour.GetMap() == null)
+                return null;
+
             var currentMap = getSelectedTableMap(mapBehaviour);
 
             var mapping = currentMap.ClassMappings.FirstOrDefault(x => x.ClassCode == model.Dto.Code);

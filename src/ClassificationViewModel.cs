@@ -61,10 +61,10 @@ namespace Tallenex.InfiniSync.Core
             _mapper = mapper;
 
             // Replaces the selected class's whole membership with the current selection, unlike
-            // AddSelected which only appends.
+            // AddSelected which only appends. Like AddSelected, it works on bottom classes only.
             ResetSelected = new GenericCommand(p =>
                {
-                   if (SelectedClass != null)
+                   if (SelectedClass != null && SelectedClass.IsBottom)
                    {
                        var selected = selector.GetSelected();
                        var duplicates = FindDuplicatesInOtherCats(selected,

@@ -9,13 +9,14 @@ namespace Tallenex.InfiniSync.Core
     {
         public ParameterMapView()
         {
-            // Any failure while loading the XAML is ignored and the window is still created.
+            // A failure while loading the XAML is passed on, so no half-built window is shown.
             try
             {
                 InitializeComponent();
             }
             catch (System.Exception)
             {
+                throw;
             }
         }
     }

@@ -70,6 +70,18 @@ namespace Tallenex.InfiniSync.Core.Tests
         }
 
         [Fact]
+        public void ALeafAnnouncesItsCountWhenAnElementIsAddedToItsFirstCollection()
+        {
+            var leaf = new ClassModel(1, "t", new ClassModel[0]);
+            var announced = new List<string>();
+            leaf.PropertyChanged += (sender, args) => announced.Add(args.PropertyName);
+
+            leaf.ElementGuids.Add("a");
+
+            Assert.Contains(nameof(ClassModel.ElementCount), announced);
+        }
+
+        [Fact]
         public void UpdateClassMappingReplacesOneClassWithItsRowsThatHaveAParameter()
         {
             var element = new Category("Element", "Width", "Height");
@@ -113,12 +125,16 @@ namespace Tallenex.InfiniSync.Core.Tests
             var serializer = new NewtonsoftJsonSerializer();
             var repo = new MappingRollingVersionFileRepo<ProjectMappingDto>(Path.Combine(folder, "map.json"), serializer, 2);
 
+            var other = new MappingRollingVersionFileRepo<ProjectMappingDto>(Path.Combine(folder, "map2.json"), serializer, 2);
+            other.Save(new ProjectMappingDto { Platform = "w1" });
+            other.Save(new ProjectMappingDto { Platform = "w2" });
+
             Assert.Throws<DataException>(() => repo.Read());
             for (var i = 1; i <= 4; i++)
                 repo.Save(new ProjectMappingDto { Platform = "v" + i });
 
             Assert.Equal("v4", repo.Read().Platform);
-            Assert.Equal(new[] { "map.003.json", "map.004.json", "map.json" },
+            Assert.Equal(new[] { "map.003.json", "map.004.json", "map.json", "map2.001.json", "map2.002.json", "map2.json" },
                 Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(x => x));
             Assert.Equal("v3", serializer.Deserialize<ProjectMappingDto>(File.ReadAllText(Path.Combine(folder, "map.004.json"))).Platform);
         }

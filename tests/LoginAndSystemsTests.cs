@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Tallenex.InfiniBim.SyncApi;
 using Tallenex.InfiniBim.SyncApi.DTO.Imports;
 using Tallenex.InfiniSync.Core.Models;
@@ -45,6 +46,39 @@ namespace Tallenex.InfiniSync.Core.Tests
             var supply = systems.SystemModels[0];
             Assert.Equal(new[] { "S2-9", "S2-10" }, supply.SubElements.Select(x => x.ProductID));
             Assert.Same(supply, supply.SubElements[0].Parent);
+        }
+
+        // GenericCommand.Execute shows a failure in a WPF message box, which does not load here: the
+        // command's own action is run.
+        private static void Run(GenericCommand command) =>
+            ((System.Action<object>)typeof(GenericCommand).GetField("_execute", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(command))(null);
+
+        [Fact]
+        public void ASystemPastedUnderAnotherIsRemovedFromItsNewParent()
+        {
+            var api = TestServer.Api(new
+            {
+                Elements = new[] { TestServer.Element("a", "S1", "Supply"), TestServer.Element("b", "S2", "Extract"), TestServer.Element("c", "S3", "Branch") },
+                Systems = new[] { "a", "b", "c" },
+                Relations = new[] { new { SystemType = "t", ParentId = "a", ChildId = "c" } }
+            });
+            var systems = new SystemsViewModel(new SyncState { SyncApi = api, Project = new ModelDto { Id = "p" } }, null, null);
+            systems.SelectedSystemType = new SystemTypeDto { Id = "t" };
+            var branch = systems.SystemModels[0].SubElements[0];
+            var extract = systems.SystemModels[1];
+
+            systems.SelectedSystems = new[] { branch };
+            Run(systems.MoveSystem);
+            systems.SelectedSystems = new[] { extract };
+            Run(systems.PasteSystem);
+            Assert.Same(extract, branch.Parent);
+
+            systems.SelectedSystems = new[] { branch };
+            Run(systems.RemoveFromSystem);
+
+            Assert.Empty(extract.SubElements);
+            var roots = api.Query(QueryFactory.GetSystems("p", "t")).Systems;
+            Assert.Equal(new[] { "a", "b", "c" }, roots.Select(x => x.Id).OrderBy(x => x));
         }
 
         [Theory]

@@ -41,9 +41,17 @@ namespace Tallenex.InfiniSync.Core.Models
         {
             get
             {
-                // Created on first read, so the getter never returns null.
+                // Created on first read, so the getter never returns null, and watched like an
+                // assigned collection.
                 if (elementGuids == null)
+                {
                     elementGuids = new ObservableCollection<string>();
+                    elementGuids.CollectionChanged += (sender, args) =>
+                    {
+                        OnPropertyChanged(nameof(AllElements));
+                        OnPropertyChanged(nameof(ElementCount));
+                    };
+                }
                 return elementGuids;
             }
             set

@@ -16,7 +16,7 @@ namespace Tallenex.InfiniSync.Core.Models
 
         private ObservableCollection<SysElementModel> _subElements;
         private string[] _elements;
-        public readonly SysElementModel Parent;
+        public SysElementModel Parent;
 
         /// <summary>
         /// Must agree with Equals. A null Id hashes to 0, so all elements without an Id land in one

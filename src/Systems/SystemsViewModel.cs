@@ -352,10 +352,10 @@ namespace Tallenex.InfiniSync.Core.Systems
           if (!string.IsNullOrWhiteSpace(SelectedSystem.Id))
           {
             var ids = await selector.GetSelectedAsync();
-            // The circular warning fires only when every picked id is this system or one of its
+            // The circular warning fires when any picked id is this system or one of its
             // ancestors. With an empty pick, Aggregate without a seed throws, and the general
             // catch below reports it.
-            if (ids.Select(x=>ancesters.Contains(x)).Aggregate((b,b1)=> b & b1))
+            if (ids.Select(x=>ancesters.Contains(x)).Aggregate((b,b1)=> b | b1))
             {
 
               MessageBox.Show(Localization.GetString("messageCircularRelationshipNotAllowed",
@@ -365,7 +365,7 @@ namespace Tallenex.InfiniSync.Core.Systems
             // Finds picked ids already placed anywhere in the loaded tree. The result is lazy and
             // re-walks the tree on each enumeration, so it is snapshotted with ToArray before
             // collections are edited.
-            var dups = findElements(SystemModels, ids);
+            var dups = findElements(SystemModels, ids).ToArray();
             if (dups.Any())
             {
               string dupsString = string.Join("\r\n",
@@ -513,6 +513,7 @@ namespace Tallenex.InfiniSync.Core.Systems
               }
             };
             var res = state.SyncApi.Import<ImportDto>(cmd);
+            systems.Parent = parent;
             parent.SubElements.Add(systems);
           }
           catch (Exception e)

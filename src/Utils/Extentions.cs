@@ -68,6 +68,7 @@ namespace Tallenex.InfiniSync.Core.Utils
         {
             Bitmap bitmap = icon.ToBitmap();
             IntPtr hBitmap = bitmap.GetHbitmap();
+            bitmap.Dispose();
 
             ImageSource wpfBitmap = Imaging.CreateBitmapSourceFromHBitmap(
                 hBitmap,

@@ -33,10 +33,13 @@ namespace Tallenex.InfiniSync.Core.Utils
         }
 
         /// <summary>
-        /// Changes the map and saves at once. InitNewFile must have set _repo and _map first.
+        /// Changes the map and saves at once. With no map loaded yet, InitNewFile is asked for one
+        /// first.
         /// </summary>
         public void UpdateCategory(IEnumerable<MappingModel> map, ClassifierTableModel classSystem, ClassModel model)
         {
+            if (_map == null)
+                InitNewFile();
             _map = _map.UpdateClassMapping(map, classSystem, model);
             _repo.Save(_map);
         }
@@ -87,14 +90,22 @@ namespace Tallenex.InfiniSync.Core.Utils
                 catch (OperationCanceledException)
                 {
                     // On cancel, "Yes" creates a new file and loops again, so the user is still
-                    // asked to pick a file. "No" leaves the loop only if a map was set earlier,
-                    // for example by that "Yes".
+                    // asked to pick a file; cancelling the new file's dialog loops too. "No"
+                    // leaves the loop only if a map was set earlier, for example by that "Yes".
                     var openNew = MessageBox.Show(Localization.GetString("messageCreateEmptyMapFileQuestion", "Create empty mapping file?"), Localization.GetString("labelQuestion", "Question"),
                         MessageBoxButton.YesNo, MessageBoxImage.Question);
 
                     if (openNew == MessageBoxResult.Yes)
                     {
-                        var ff = Extentions.CreateMappingFile(_platform, _projectName);
+                        string ff;
+                        try
+                        {
+                            ff = Extentions.CreateMappingFile(_platform, _projectName);
+                        }
+                        catch (OperationCanceledException)
+                        {
+                            continue;
+                        }
 
                         _repo = new MappingRollingVersionFileRepo<ProjectMappingDto>(
                             ff,

@@ -34,9 +34,9 @@ namespace Tallenex.InfiniSync.Core.Utils
         }
 
         /// <summary>
-        /// Next backup number = highest numeric last dot part among sibling files with the same
-        /// name start and extension, plus 1. For example, map.001.json and map.007.json give 8.
-        /// With none, it gives 1.
+        /// Next backup number = highest numeric last dot part among sibling files named this file's
+        /// name, a dot part and its extension, plus 1. For example, map.001.json and map.007.json
+        /// give 8, and map2.009.json is not counted. With none, it gives 1.
         /// </summary>
         int findNextFileVersion()
         {
@@ -50,7 +50,7 @@ namespace Tallenex.InfiniSync.Core.Utils
                 file = x, Name = x.Name, parts = x.NameWithoutExt().Split('.')
             });
 
-            var gg = gg1.Where(x => x.Name.StartsWith(_file.NameWithoutExt()) && x.parts.Length > 1);
+            var gg = gg1.Where(x => x.parts.Length > 1 && string.Join(".", x.parts.Take(x.parts.Length - 1)) == _file.NameWithoutExt());
             var sequences = gg.Where(x => int.TryParse(x.parts.Last(), NumberStyles.Integer, CultureInfo.CurrentCulture,
                 out version)).Select(x => Int32.Parse(x.parts.Last()));
 
@@ -77,7 +77,7 @@ namespace Tallenex.InfiniSync.Core.Utils
                 file = x, Name = x.Name, parts = x.NameWithoutExt().Split('.')
             });
 
-            var gg = gg1.Where(x => x.Name.StartsWith(_file.NameWithoutExt()) && x.parts.Length > 1);
+            var gg = gg1.Where(x => x.parts.Length > 1 && string.Join(".", x.parts.Take(x.parts.Length - 1)) == _file.NameWithoutExt());
             var sequences = gg.Where(x => int.TryParse(x.parts.Last(), NumberStyles.Integer, CultureInfo.CurrentCulture,
                 out version)).OrderByDescending(x => Int32.Parse(x.parts.Last()));
 
